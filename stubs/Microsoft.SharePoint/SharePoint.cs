@@ -55,9 +55,9 @@ namespace Microsoft.SharePoint
             }
         }
 
-        public SPGroup Add(string name, params string[] memberLoginNames)
+        public void Add(string name, params string[] memberLoginNames)
         {
-            return groups[name] = new SPGroup(web, memberLoginNames);
+            groups[name] = new SPGroup(web, memberLoginNames);
         }
     }
 
