@@ -148,9 +148,16 @@ namespace NORVARO.SharePoint.WebParts.SandboxRedirect.SandboxRedirectWebPart
 
                 foreach (String s in userGroups)
                 {
-                    // The name indexer on SiteGroups may throw for a name that does not exist
-                    // rather than return null; the null check below covers only a null result.
-                    SPGroup g = SPContext.Current.Web.SiteGroups[s];
+                    // The name indexer on SiteGroups throws for a name that does not exist rather
+                    // than return null; such a name is skipped, as a group without the user would be.
+                    SPGroup g = null;
+                    try
+                    {
+                        g = SPContext.Current.Web.SiteGroups[s];
+                    }
+                    catch (SPException)
+                    {
+                    }
                     if (g != null)
                     {
                         flag = g.ContainsCurrentUser;

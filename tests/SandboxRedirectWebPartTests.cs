@@ -56,6 +56,8 @@ public class SandboxRedirectWebPartTests
         Assert.Contains(Empty, View(new HostPage(), new SPUser("bob"), url: ""));
         Assert.Contains(Empty, View(new HostPage(), null));
         Assert.Contains(Empty, View(new HostPage(), new SPUser("")));
+        // Names are looked up as written: one that no site group has, " Members" among them, is skipped.
+        Assert.Contains("value=\"/target\"", View(new HostPage(), new SPUser("bob"), groups: "Owners, Members,Nobody,,Members,"));
     }
 
     [Fact]

@@ -51,7 +51,9 @@ namespace Microsoft.SharePoint
             get
             {
                 SPGroup group;
-                return groups.TryGetValue(name, out group) ? group : null;
+                if (!groups.TryGetValue(name, out group))
+                    throw new SPException("No site group is named \"" + name + "\".");
+                return group;
             }
         }
 
@@ -75,6 +77,13 @@ namespace Microsoft.SharePoint
         public bool ContainsCurrentUser
         {
             get { return web.CurrentUser != null && members.Contains(web.CurrentUser.LoginName); }
+        }
+    }
+
+    public class SPException : Exception
+    {
+        public SPException(string message) : base(message)
+        {
         }
     }
 
