@@ -141,7 +141,7 @@ namespace NORVARO.SharePoint.WebParts.SandboxRedirect.SandboxRedirectWebPart
         /// </summary>
         private bool IsUserIn(string commaSeperatedList)
         {
-            bool flag = false;
+            bool isMember = false;
             if ((!IsAnnonymous()) && (!string.IsNullOrEmpty(commaSeperatedList)))
             {
                 string[] userGroups = commaSeperatedList.Split(',');
@@ -160,8 +160,8 @@ namespace NORVARO.SharePoint.WebParts.SandboxRedirect.SandboxRedirectWebPart
                     }
                     if (g != null)
                     {
-                        flag = g.ContainsCurrentUser;
-                        if (flag == true)
+                        isMember = g.ContainsCurrentUser;
+                        if (isMember == true)
                         {
                             break;
                         }
@@ -169,7 +169,7 @@ namespace NORVARO.SharePoint.WebParts.SandboxRedirect.SandboxRedirectWebPart
 
                 }
             }
-            return flag;
+            return isMember;
         }
 
         /// <summary>
