@@ -70,8 +70,7 @@ namespace NORVARO.SharePoint.WebParts.SandboxRedirect.SandboxRedirectWebPart
             RedirectEditorToolPart editor = new RedirectEditorToolPart();
             editor.ID = this.ID + "_editorPart1";
             editors.Add(editor);
-            EditorPartCollection coll = new EditorPartCollection(editors);
-            return coll;
+            return new EditorPartCollection(editors);
         }
 
         /// <summary>
